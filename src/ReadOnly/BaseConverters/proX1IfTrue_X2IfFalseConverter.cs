@@ -1,0 +1,29 @@
+using System;
+using System.Globalization;
+
+namespace Prometheus.Binding.ReadOnly.BaseConverters
+{
+    public class proX1IfTrue_X2IfFalseConverter : proChainConverter
+    {
+        public object X1 { set; get; }
+        public object X2 { set; get; }
+
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Throws when the value is not a bool, including null.
+            return ((bool)value) ? X1 : X2;
+        }
+
+        public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Compared by reference, so a boxed value equal to X1 but not the same object falls
+            // through to null.
+            if (value == X1)
+                return true;
+
+            if (value == X2)
+                return false;
+            return null;
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Prometheus.UIUtility;
+
+namespace Prometheus.Binding.Validation.Controls
+{
+    /// <summary>
+    /// Interaction logic for proErrorBlock.xaml
+    /// </summary>
+    public partial class proErrorBlock
+    {
+        private proValidationForm _baseControl;
+        private string _baseControlName;
+        private bool _isLoaded;
+        public proErrorBlock()
+        {
+            InitializeComponent();
+            Loaded += OnLoaded;
+        }
+
+        
+
+        public string BindingGroupName { get; set; }
+
+        
+        /// <summary>
+        /// After Loaded, the previous named form is unsubscribed before the new one is bound.
+        /// Before Loaded, only the name is stored.
+        /// </summary>
+        public string BaseControlName
+        {
+            get { return _baseControlName; }
+            set
+            {
+                if (_isLoaded)
+                {
+                    UnbindToBaseControl(FindName(_baseControlName) as proValidationForm);
+                }
+                _baseControlName = value;
+                if (_isLoaded)
+                {
+                    BindToBaseControl(FindName(_baseControlName) as proValidationForm);
+                    
+                }
+            }
+        }
+
+        
+        public proForm BaseControl
+        {
+            get { return (proForm)_baseControl; }
+            set
+            {
+                if (_isLoaded)
+                {
+                    UnbindToBaseControl(_baseControl);
+                }
+                _baseControl = value;
+                if (_isLoaded)
+                {
+                    BindToBaseControl(_baseControl);                    
+                }
+            }
+        }
+
+        /// <summary>
+        /// BaseControl takes precedence over BaseControlName. When neither yields a form, the
+        /// nearest proValidationForm ancestor is used. A name that resolves to something other than
+        /// a proValidationForm throws here, whereas the setter ignores it.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            _isLoaded = true;
+            proValidationForm baseControl = null;
+            if (!string.IsNullOrEmpty(BaseControlName))
+            {
+                baseControl = (proValidationForm)FindName(BaseControlName);
+            }
+            if (BaseControl != null)
+            {
+                baseControl = BaseControl;
+            }
+            if (baseControl == null)
+            {
+                baseControl = this.FindAncestor<proValidationForm>();
+            }
+            BindToBaseControl(baseControl);            
+        }
+        private void BindToBaseControl(proValidationForm baseControl)
+        {
+            if (baseControl != null)
+            {
+                baseControl.FirstErrorChanged += FirstErrorChanged;
+                UpdateError(baseControl);
+            }
+        }
+
+        /// <summary>
+        /// The text is refreshed from the form being released. A following bind overwrites it.
+        /// </summary>
+        private void UnbindToBaseControl(proValidationForm baseControl)
+        {
+            if (baseControl != null)
+            {
+                baseControl.FirstErrorChanged -= FirstErrorChanged;
+                UpdateError(baseControl);
+            }
+        }
+
+        private void FirstErrorChanged(object sender, EventArgs e)
+        {
+            UpdateError((proValidationForm) sender);
+        }
+
+        /// <summary>
+        /// A null BindingGroupName is passed through unchanged to GetFirstError.
+        /// </summary>
+        private void UpdateError(proValidationForm sender)
+        {
+            txt.Text = sender.GetFirstError(BindingGroupName);
+        }
+
+    }
+}
