@@ -22,7 +22,7 @@ namespace Prometheus.Binding.ReadOnly
             // Bindings.
             BindingWrappers = new List<proBindingWrapper>(2);
             Bindings = new ListWrapper<proReadOnlyBinding, proBindingWrapper>(
-                BindingWrappers, (proBindingWrapper input) => input.Binding);
+                BindingWrappers, (proBindingWrapper input) => (proReadOnlyBinding)input.Binding);
         }
 
         public IMultiConverter MultiConverter { set; get; }

@@ -524,7 +524,7 @@ namespace Prometheus.Binding.Validation
                                                  // Validation.ErrorsProperty is read-only, so
                                                  // SetValue can throw; the failure is ignored and the
                                                  // visual state change still applies.
-                                                 element.SetValue(Validation.ErrorsProperty, null);
+                                                 element.SetValue(System.Windows.Controls.Validation.ErrorsProperty, null);
                                              }
                                              catch (Exception)
                                              {

@@ -6,9 +6,9 @@ namespace Prometheus.Binding.Validation.Rules {
 	/// </summary>
 	public enum ValidationRuleOrder {
 		/// <summary>
-		/// The validation is executed before the converter -> <see cref="IValidationRule"/>
+		/// The validation is executed on the raw value from the target, before the converter -> <see cref="IValidationRule"/>
 		/// </summary>
-		BeforeConvert,
+		ValueFromTarget,
 
 		/// <summary>
 		/// The validation is executed after the converter -> <see cref="IValidationRule"/>
@@ -22,14 +22,14 @@ namespace Prometheus.Binding.Validation.Rules {
 	/// </summary>
 	public abstract class proValidationRuleBase : IValidationRule {
 		protected proValidationRuleBase() {
-			this.InvalidResultType = Validation.proValidationResultType.Error;
+			this.InvalidResultType = proValidationResultType.Error;
 			// FormatError fills {0} with the result type and {1} with the value, e.g. "Error:
 			// Value can not be: -3.".
 			this.ErrorText = "{0}: Value can not be: {1}.";
 			this.ValidationOrder = Rules.ValidationRuleOrder.AfterConvert;
 		}
 
-		public Validation.proValidationResultType InvalidResultType { get; set; }
+		public proValidationResultType InvalidResultType { get; set; }
 		public string ErrorText { get; set; }
 
 		private EventHandler<RuleParameterEventArgs> mUseParameterEvent;
@@ -97,7 +97,7 @@ namespace Prometheus.Binding.Validation.Rules {
 
 		public ValidationRuleOrder ValidationOrder { get; set; }
 
-		protected virtual string FormatError( string errorText, object value, Validation.proValidationResultType invalidResultType ) {
+		protected virtual string FormatError( string errorText, object value, proValidationResultType invalidResultType ) {
 			return string.Format( errorText, invalidResultType, value );
 		}
 
