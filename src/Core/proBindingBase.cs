@@ -772,16 +772,16 @@ namespace Prometheus.Binding.Core
                 return this;
             }
 
-            // Outside a wrapper the target property must be a CLR property; a dependency property
-            // target arrives as a DependencyProperty and this cast throws.
-            var propertyInfo = (PropertyInfo)targetProperty;
-            ElementPropertyPath = propertyInfo.Name;
+            // Outside a wrapper the target property is a dependency property (Text, Visibility) or
+            // a CLR property; either names the element path.
+            var dependencyProperty = targetProperty as DependencyProperty;
+            ElementPropertyPath = dependencyProperty != null ? dependencyProperty.Name : ((PropertyInfo)targetProperty).Name;
 
             proForm.SetproBinding((FrameworkElement)targetObject, this);
 
-            // Returning null leaves the markup property unset; the binding attaches through
-            // proForm instead of acting as the property's value.
-            return null;
+            // The binding attaches through proForm instead of acting as the property's value:
+            // UnsetValue leaves a dependency property as it was, and null leaves a CLR property unset.
+            return dependencyProperty != null ? DependencyProperty.UnsetValue : null;
         }
     }
 }
