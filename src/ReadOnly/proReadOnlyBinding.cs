@@ -140,20 +140,34 @@ namespace Prometheus.Binding.ReadOnly
         {
             InvokeTargetValueChanged(dataValue);
 
-            if (ProFormBase != null)
+            // A groupmate refreshed by a group refresh starts none of its own, so the refresh ends.
+            if (ProFormBase != null && !_isGroupRefreshRunning)
             {
-                // Only read-only bindings in this binding's group that opt into refresh on
-                // FromData are updated; ToArray snapshots the list before any of them run.
-                foreach (proBindingBase binding in this.ProFormBase.GetjBindingByParentIsThisAndBindingGroup(BindingGroup).Where(b => b is proReadOnlyBinding && (((proReadOnlyBinding)b).UpdateGroupMode == GroupUpdateMode.UpdateTargetWhenGroupFromData || ((proReadOnlyBinding)b).UpdateGroupMode == GroupUpdateMode.Both)).ToArray())
+                _isGroupRefreshRunning = true;
+                try
                 {
-                    // Skipping itself prevents endless recursion through its own UpdateTarget.
-                    if (binding != this)
+                    // Only read-only bindings in this binding's group that opt into refresh on
+                    // FromData are updated; ToArray snapshots the list before any of them run.
+                    foreach (proBindingBase binding in this.ProFormBase.GetjBindingByParentIsThisAndBindingGroup(BindingGroup).Where(b => b is proReadOnlyBinding && (((proReadOnlyBinding)b).UpdateGroupMode == GroupUpdateMode.UpdateTargetWhenGroupFromData || ((proReadOnlyBinding)b).UpdateGroupMode == GroupUpdateMode.Both)).ToArray())
                     {
-                        binding.UpdateTarget();
+                        // Skipping itself prevents refreshing it twice.
+                        if (binding != this)
+                        {
+                            binding.UpdateTarget();
+                        }
                     }
+                }
+                finally
+                {
+                    _isGroupRefreshRunning = false;
                 }
             }
         }
+
+        /// <summary>
+        /// Set while a group refresh runs; the UI runs on one thread.
+        /// </summary>
+        private static bool _isGroupRefreshRunning;
 
         /// <summary>
         /// Invokes when in FromData new data from data was processed
