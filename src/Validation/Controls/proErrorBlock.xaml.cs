@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Prometheus.UIUtility;
@@ -35,12 +36,12 @@ namespace Prometheus.Binding.Validation.Controls
             {
                 if (_isLoaded)
                 {
-                    UnbindToBaseControl(FindName(_baseControlName) as proValidationForm);
+                    UnbindToBaseControl(FindNameAbove(_baseControlName) as proValidationForm);
                 }
                 _baseControlName = value;
                 if (_isLoaded)
                 {
-                    BindToBaseControl(FindName(_baseControlName) as proValidationForm);
+                    BindToBaseControl(FindNameAbove(_baseControlName) as proValidationForm);
                     
                 }
             }
@@ -75,7 +76,7 @@ namespace Prometheus.Binding.Validation.Controls
             proValidationForm baseControl = null;
             if (!string.IsNullOrEmpty(BaseControlName))
             {
-                baseControl = (proValidationForm)FindName(BaseControlName);
+                baseControl = (proValidationForm)FindNameAbove(BaseControlName);
             }
             if (BaseControl != null)
             {
@@ -86,6 +87,16 @@ namespace Prometheus.Binding.Validation.Controls
                 baseControl = this.FindAncestor<proValidationForm>();
             }
             BindToBaseControl(baseControl);            
+        }
+
+        /// <summary>
+        /// The block's own XAML makes a name scope that holds only txt, so a name is looked up in
+        /// the name scopes above the block; the first one that knows it wins.
+        /// </summary>
+        private object FindNameAbove(string name)
+        {
+            return this.GetVisualAncestorsAndSelf().Skip(1).OfType<FrameworkElement>()
+                .Select(element => element.FindName(name)).FirstOrDefault(found => found != null);
         }
         private void BindToBaseControl(proValidationForm baseControl)
         {
