@@ -16,12 +16,10 @@ namespace Prometheus.Binding.ReadOnly.BaseConverters
 
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Compared by reference, so a boxed value equal to X1 but not the same object falls
-            // through to null.
-            if (value == X1)
+            if (Equals(value, X1))
                 return true;
 
-            if (value == X2)
+            if (Equals(value, X2))
                 return false;
             return null;
         }
