@@ -666,10 +666,9 @@ namespace Prometheus.Binding.Core
             var dataContext = sender as INotifyPropertyChanged;
             if (dataContext != null && HandlingContext.TryGetValue(dataContext, out path))
             {
-                // A change only counts when it matches the exact remaining path or when the whole
-                // object is watched; for a multi-segment path like "Name.Text", the top object
-                // never matches a property name here.
-                if (path == e.PropertyName || String.IsNullOrEmpty(path))
+                // A change counts when it names the first segment of the remaining path or when the
+                // whole object is watched; for "Name.Text", the top object matches "Name".
+                if (path.Split('.')[0] == e.PropertyName || String.IsNullOrEmpty(path))
                 {
                     InvokeDataContextPropertyChanged(sender, e);
                     dataContext_PropertyChanged(sender, e);
