@@ -415,7 +415,7 @@ namespace Prometheus.Binding.Validation
             {
                 converted = GetConvertedValueForSource();
             }
-            catch (SomethingInvalidException)
+            catch (Exception)
             {
                 return;
             }
