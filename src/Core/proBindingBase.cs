@@ -730,8 +730,8 @@ namespace Prometheus.Binding.Core
             }
 
             var nextPath = path.Substring(0, dotIndex);
-            // Reads the intermediate object again; if it changed since subscribing, the old one
-            // stays subscribed and in HandlingContext.
+            // Reads the intermediate object again; one replaced since subscribing is released by
+            // RemoveHandlerForPropertyChangedEvent from HandlingContext.
             object nextObject = currentDataContext.GetProperty(nextPath);
             string thePath = path.Substring(dotIndex + 1);
             UnbindPropertyChanged(nextObject, thePath);
@@ -752,6 +752,11 @@ namespace Prometheus.Binding.Core
             if (_currentDataContext != null)
             {
                 UnbindPropertyChanged(_currentDataContext, Path);
+            }
+            // Objects no longer reached along the path are still watched; they are released too.
+            foreach (INotifyPropertyChanged source in HandlingContext.Keys.ToArray())
+            {
+                SimpleUnbindPropertyChanged(source);
             }
         }
 
