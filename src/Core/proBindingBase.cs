@@ -652,8 +652,8 @@ namespace Prometheus.Binding.Core
             }
 
             var nextPath = path.Substring(0, dotIndex);
-            // The intermediate object is read once at subscribe time; if it is later replaced, the
-            // new one is not subscribed until the context is reset.
+            // The intermediate object is read at subscribe time; when the object before it reports
+            // the segment changed, dataContext_PropertyChanging subscribes the path anew.
             object nextObject = currentDataContext.GetProperty(nextPath);
             string thePath = path.Substring(dotIndex + 1);
             BindPropertyChanged(nextObject, thePath);
@@ -670,6 +670,13 @@ namespace Prometheus.Binding.Core
                 // whole object is watched; for "Name.Text", the top object matches "Name".
                 if (path.Split('.')[0] == e.PropertyName || String.IsNullOrEmpty(path))
                 {
+                    // An object along the path was replaced, so the old chain is released and the
+                    // new one is watched.
+                    if (path.Contains("."))
+                    {
+                        RemoveHandlerForPropertyChangedEvent();
+                        SetHandlerForPropertyChangedEvent();
+                    }
                     InvokeDataContextPropertyChanged(sender, e);
                     dataContext_PropertyChanged(sender, e);
                 }
