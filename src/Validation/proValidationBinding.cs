@@ -671,7 +671,8 @@ namespace Prometheus.Binding.Validation
         {
             EventHandler eh = FirstErrorChanged;
             if (eh != null) eh(this, e);
-            InvokeFirstErrorChanged();
+            PropertyChangedEventHandler peh = PropertyChanged;
+            if (peh != null) peh(this, new PropertyChangedEventArgs("FirstError"));
         }
 
         protected void InvokeFirstErrorChanged()
