@@ -14,6 +14,8 @@ namespace Prometheus.Binding.Validation.Controls
         private proValidationForm _baseControl;
         private string _baseControlName;
         private bool _isLoaded;
+        // The form whose FirstErrorChanged the block listens to.
+        private proValidationForm _boundControl;
         public proErrorBlock()
         {
             InitializeComponent();
@@ -26,8 +28,8 @@ namespace Prometheus.Binding.Validation.Controls
 
         
         /// <summary>
-        /// After Loaded, the previous named form is unsubscribed before the new one is bound.
-        /// Before Loaded, only the name is stored.
+        /// After Loaded, the form bound so far is unsubscribed before the new one is bound, and a
+        /// BaseControl keeps its precedence. Before Loaded, only the name is stored.
         /// </summary>
         public string BaseControlName
         {
@@ -36,12 +38,12 @@ namespace Prometheus.Binding.Validation.Controls
             {
                 if (_isLoaded)
                 {
-                    UnbindToBaseControl(FindNameAbove(_baseControlName) as proValidationForm);
+                    UnbindToBaseControl(_boundControl);
                 }
                 _baseControlName = value;
                 if (_isLoaded)
                 {
-                    BindToBaseControl(FindNameAbove(_baseControlName) as proValidationForm);
+                    BindToBaseControl(_baseControl ?? FindNameAbove(_baseControlName) as proValidationForm);
                     
                 }
             }
@@ -55,7 +57,7 @@ namespace Prometheus.Binding.Validation.Controls
             {
                 if (_isLoaded)
                 {
-                    UnbindToBaseControl(_baseControl);
+                    UnbindToBaseControl(_boundControl);
                 }
                 _baseControl = value;
                 if (_isLoaded)
@@ -100,6 +102,7 @@ namespace Prometheus.Binding.Validation.Controls
         }
         private void BindToBaseControl(proValidationForm baseControl)
         {
+            _boundControl = baseControl;
             if (baseControl != null)
             {
                 baseControl.FirstErrorChanged += FirstErrorChanged;
