@@ -20,6 +20,7 @@ namespace Prometheus.Binding.Validation.Controls
         {
             InitializeComponent();
             Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
 
         
@@ -89,6 +90,15 @@ namespace Prometheus.Binding.Validation.Controls
                 baseControl = this.FindAncestor<proValidationForm>();
             }
             BindToBaseControl(baseControl);            
+        }
+
+        /// <summary>
+        /// The form lets go of the block while it is unloaded; the next Loaded binds it again.
+        /// </summary>
+        private void OnUnloaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            _isLoaded = false;
+            UnbindToBaseControl(_boundControl);
         }
 
         /// <summary>
