@@ -317,11 +317,11 @@ namespace Prometheus.Binding.Core
         /// With setupForKeyUp false only LostFocus is added or removed, which is what
         /// OnFocusChanged mode uses.
         /// </summary>
-        private void SetupToKeyUpAndLostFocus(bool isInitializaing, bool setupForKeyUp = true)
+        private void SetupToKeyUpAndLostFocus(bool isInitializing, bool setupForKeyUp = true)
         {
             if (setupForKeyUp)
             {
-                if (isInitializaing)
+                if (isInitializing)
                 {
                     uiElement.KeyUp += Element_KeyUp;
                 }
@@ -331,7 +331,7 @@ namespace Prometheus.Binding.Core
                 }
             }
 
-            if (isInitializaing)
+            if (isInitializing)
             {
                 uiElement.LostFocus += Element_FocusChanged;
             }
@@ -383,7 +383,7 @@ namespace Prometheus.Binding.Core
         /// TextBox matches its TextBox hook before UIElement, so it updates on every text change
         /// instead of key up and focus loss.
         /// </summary>
-        private void ProcessInitializationForRegisteredControl(FrameworkElement frameworkElement, bool isInitializaing)
+        private void ProcessInitializationForRegisteredControl(FrameworkElement frameworkElement, bool isInitializing)
         {
             Type type = frameworkElement.GetType();
             do
@@ -391,7 +391,7 @@ namespace Prometheus.Binding.Core
                 if (RegisteredControlsForBindingInitialization.ContainsKey(type))
                 {
                     var action = RegisteredControlsForBindingInitialization[type];
-                    action((UIElement)frameworkElement, isInitializaing, this);
+                    action((UIElement)frameworkElement, isInitializing, this);
                     return;
                 }
 
@@ -487,14 +487,14 @@ namespace Prometheus.Binding.Core
             // TextBox
             RegisterControlForBindingInitialization<TextBox>((element, isInitializing, binding) =>
                                                                  {
-                                                                     var es = (TextBox)element;
+                                                                     var textBox = (TextBox)element;
                                                                      if (isInitializing)
                                                                      {
-                                                                         es.TextChanged += binding.TextBoxOnTextChanged;
+                                                                         textBox.TextChanged += binding.TextBoxOnTextChanged;
                                                                      }
                                                                      else
                                                                      {
-                                                                         es.TextChanged -= binding.TextBoxOnTextChanged;
+                                                                         textBox.TextChanged -= binding.TextBoxOnTextChanged;
                                                                      }
                                                                  });
 

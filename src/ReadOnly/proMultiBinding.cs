@@ -39,8 +39,8 @@ namespace Prometheus.Binding.ReadOnly
             {
                 // Children get the element before the base setter runs, so they are ready when the
                 // base reacts.
-                foreach (var proReadOnlyBinding in Bindings)
-                    proReadOnlyBinding.UIElement = value;
+                foreach (var binding in Bindings)
+                    binding.UIElement = value;
                 base.UIElement = value;
             }
             get { return base.UIElement; }
@@ -61,23 +61,23 @@ namespace Prometheus.Binding.ReadOnly
         {
             // Handlers are detached before each child unbinds so it cannot trigger an update of
             // this binding.
-            foreach (var proReadOnlyBinding in Bindings)
+            foreach (var binding in Bindings)
             {
-                proReadOnlyBinding.FromDataProcessed -= UpdateOnChildrenDataContextChanged;
-                proReadOnlyBinding.Unbind();
+                binding.FromDataProcessed -= UpdateOnChildrenDataContextChanged;
+                binding.Unbind();
             }
             FromData();
         }
 
         public override void Bind()
         {
-            foreach (var proReadOnlyBinding in Bindings)
+            foreach (var binding in Bindings)
             {
                 //make invalid path. It will be ignored.
-                proReadOnlyBinding.ElementPropertyPath = "The path does not exist. So binding cannot bring the value by FromData call";
+                binding.ElementPropertyPath = "The path does not exist. So binding cannot bring the value by FromData call";
                 //listen for children DataContextChanging
-                proReadOnlyBinding.FromDataProcessed += UpdateOnChildrenDataContextChanged;
-                proReadOnlyBinding.Bind();
+                binding.FromDataProcessed += UpdateOnChildrenDataContextChanged;
+                binding.Bind();
             }
             // Pushes the combined value once all children are bound.
             FromData();

@@ -34,7 +34,7 @@ namespace Prometheus.Binding.Validation
         /// restored when the error clears. In this class an entry is removed only when that
         /// element's error is cleared.
         /// </summary>
-        internal static Dictionary<UIElement, Brush> BorderBrushCash = new Dictionary<UIElement, Brush>();
+        internal static Dictionary<UIElement, Brush> BorderBrushCache = new Dictionary<UIElement, Brush>();
         /// <summary>
         /// Looked up by exact control type first, then by base types. UIElement is registered in
         /// the static constructor, so any UIElement-derived type resolves.
@@ -565,10 +565,10 @@ namespace Prometheus.Binding.Validation
                                              if (exception == null)
                                              {
                                                  Brush brush;
-                                                 if (BorderBrushCash.TryGetValue(element, out brush))
+                                                 if (BorderBrushCache.TryGetValue(element, out brush))
                                                  {
                                                      border.BorderBrush = brush;
-                                                     BorderBrushCash.Remove(element);
+                                                     BorderBrushCache.Remove(element);
                                                  }
                                              }
                                              else
@@ -576,9 +576,9 @@ namespace Prometheus.Binding.Validation
                                                  // The original brush is saved only once, so
                                                  // switching from error to warning does not overwrite
                                                  // it with the red brush.
-                                                 if (!BorderBrushCash.ContainsKey(element))
+                                                 if (!BorderBrushCache.ContainsKey(element))
                                                  {
-                                                     BorderBrushCash.Add(element, border.BorderBrush);
+                                                     BorderBrushCache.Add(element, border.BorderBrush);
                                                  } 
                                                  border.BorderBrush = exception.Type == proValidationResultType.Error
                                                                           ? ErrorBorderBrush
@@ -589,8 +589,8 @@ namespace Prometheus.Binding.Validation
 
                                      // Only an existing ToolTip object is restyled. Its
                                      // DataContext becomes the exception, and null clears it.
-                                     var proToolTip = (UIElement)border ?? element;
-                                     var tooltip = proToolTip.GetValue(ToolTipService.ToolTipProperty) as ToolTip;
+                                     var toolTipOwner = (UIElement)border ?? element;
+                                     var tooltip = toolTipOwner.GetValue(ToolTipService.ToolTipProperty) as ToolTip;
                                      if (tooltip != null)
                                      {
                                          tooltip.Template = ValidationTooltipTemplate;

@@ -15,7 +15,7 @@ namespace Prometheus.Binding.Validation
         /// <summary>
         /// Tracks bindings whose error changes are forwarded, so each handler is attached once.
         /// </summary>
-        private readonly List<proValidationBinding> _bountElements=new List<proValidationBinding>(10);
+        private readonly List<proValidationBinding> _boundElements=new List<proValidationBinding>(10);
 
         #endregion
 
@@ -74,14 +74,14 @@ namespace Prometheus.Binding.Validation
 
             // Only results of type Error count, so bindings whose first result has another type do
             // not make the form invalid.
-            var bi1 = bindings
+            var bindingWithError = bindings
                 .Where(b => b is proValidationBinding)
                 .FirstOrDefault(b => ((proValidationBinding)b).FirstError != null
                     && ((proValidationBinding) b).FirstError.Type == proValidationResultType.Error);
 
-            if (bi1 == null)
+            if (bindingWithError == null)
                 return null;
-            return ((proValidationBinding)bi1).FirstError.Message;
+            return ((proValidationBinding)bindingWithError).FirstError.Message;
         }
 
         public event EventHandler FirstErrorChanged;
@@ -99,18 +99,18 @@ namespace Prometheus.Binding.Validation
         internal void BindToElementError(proValidationBinding binding)
         {
             // Null and repeated registrations are ignored so handlers are never attached twice.
-            if (binding == null || _bountElements.Contains(binding))
+            if (binding == null || _boundElements.Contains(binding))
                 return;
-            _bountElements.Add(binding);
+            _boundElements.Add(binding);
             binding.FirstErrorChanged += InvokeErrorsChanged;
         }
 
         internal void UnBindToElementError(proValidationBinding binding)
         {
             // Unknown bindings are ignored so unregistering twice is harmless.
-            if (binding == null || !_bountElements.Contains(binding))
+            if (binding == null || !_boundElements.Contains(binding))
                 return;
-            _bountElements.Remove(binding);
+            _boundElements.Remove(binding);
             binding.FirstErrorChanged -= InvokeErrorsChanged;
         }
 
@@ -139,9 +139,9 @@ namespace Prometheus.Binding.Validation
         /// </summary>
         private void ValidateElement(proBindingBase binding)
         {
-            var b2 = binding as proValidationBinding;
-            if (b2 != null)
-                b2.Validate();
+            var validationBinding = binding as proValidationBinding;
+            if (validationBinding != null)
+                validationBinding.Validate();
         }
 
         #endregion
