@@ -134,7 +134,7 @@ namespace Prometheus.Binding.Core
                     {
                         if (value is Control)
                         {
-                            ((Control)value).IsEnabled = false;
+                            value.IsEnabled = false;
                         }
                     }
                 }
@@ -391,7 +391,7 @@ namespace Prometheus.Binding.Core
                 if (RegisteredControlsForBindingInitialization.ContainsKey(type))
                 {
                     var action = RegisteredControlsForBindingInitialization[type];
-                    action((UIElement)frameworkElement, isInitializing, this);
+                    action(frameworkElement, isInitializing, this);
                     return;
                 }
 

@@ -53,8 +53,7 @@ namespace Prometheus.Binding.ReadOnly
             if (MultiConverter == null)
                 throw new InvalidOperationException("You must provide value for MultiConverter");
             var values = Bindings.Select(b => b.GetValueForTarget()).ToArray();
-            var result = MultiConverter.Convert(values);
-            return result;
+            return MultiConverter.Convert(values);
         }
 
         internal override void Unbind()

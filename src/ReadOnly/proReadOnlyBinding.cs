@@ -201,9 +201,7 @@ namespace Prometheus.Binding.ReadOnly
                 // to null or an empty string.
                 if (uiElement.DataContext.HasProperty(Path))
                 {
-                    Object val = uiElement.DataContext.GetProperty(Path);
-                    val = Convert(val);
-                    return val;
+                    return Convert(uiElement.DataContext.GetProperty(Path));
                 }
             }
 

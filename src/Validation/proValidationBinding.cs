@@ -589,7 +589,7 @@ namespace Prometheus.Binding.Validation
 
                                      // Only an existing ToolTip object is restyled. Its
                                      // DataContext becomes the exception, and null clears it.
-                                     var toolTipOwner = (UIElement)border ?? element;
+                                     var toolTipOwner = border ?? element;
                                      var tooltip = toolTipOwner.GetValue(ToolTipService.ToolTipProperty) as ToolTip;
                                      if (tooltip != null)
                                      {
@@ -691,8 +691,7 @@ namespace Prometheus.Binding.Validation
             proValidationForm vf = uiElement.FindAncestor<proValidationForm>();
             if (vf != null)
             {
-                proValidationForm proValidationForm = vf;
-                proValidationForm.BindToElementError(this);
+                vf.BindToElementError(this);
             }
             base.Bind();
             ProcessErrors();
@@ -708,8 +707,7 @@ namespace Prometheus.Binding.Validation
             proValidationForm vf = uiElement.FindAncestor<proValidationForm>();
             if (vf != null)
             {
-                proValidationForm proValidationForm = vf;
-                proValidationForm.UnBindToElementError(this);
+                vf.UnBindToElementError(this);
             }
             SetLastErrorNull();
             ProcessErrors();

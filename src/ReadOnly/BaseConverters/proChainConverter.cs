@@ -34,7 +34,7 @@ namespace Prometheus.Binding.ReadOnly.BaseConverters {
 			if( Converter == null )
 				return ConvertBack( value, targetType, parameter, culture );
 
-			var backType = default(Type);
+			Type backType = null;
 			// Only a chained inner converter can state the type it wants back; otherwise the
 			// binding's target type is passed through.
 			if( Converter is proChainConverter )

@@ -11,8 +11,7 @@ namespace Prometheus.Binding.ReadOnly.BaseConverters{
 	public class proSecondsToTimeSpanString : proChainConverter {
 		public override object Convert( object value, Type targetType, object parameter, CultureInfo culture ) {
 			if( value is double ) {
-				var sek = (double)value;
-				return TimeSpan.FromSeconds( sek ).ToHHMMSS();
+				return TimeSpan.FromSeconds( (double)value ).ToHHMMSS();
 			}
 
 			return value;

@@ -26,7 +26,7 @@ namespace Prometheus.Binding.Validation.Rules {
 			// FormatError fills {0} with the result type and {1} with the value, e.g. "Error:
 			// Value can not be: -3.".
 			this.ErrorText = "{0}: Value can not be: {1}.";
-			this.ValidationOrder = Rules.ValidationRuleOrder.AfterConvert;
+			this.ValidationOrder = ValidationRuleOrder.AfterConvert;
 		}
 
 		public proValidationResultType InvalidResultType { get; set; }
