@@ -49,8 +49,7 @@ namespace Prometheus.Binding.Validation
         static proValidationBinding()
         {
             ErrorBorderBrush = new SolidColorBrush(Colors.Red);
-            // Opaque orange, RGB 255,165,0.
-            WarningBorderBrush = new SolidColorBrush(new Color { R = 255, G = 165, B = 0, A = 255 });
+            WarningBorderBrush = new SolidColorBrush(Colors.Orange);
             DefaultBorderBrush = new SolidColorBrush(Colors.Transparent);
             RegisterShowErrorActions();
             ResourceDictionary rs = new ResourceDictionary
